@@ -85,6 +85,19 @@ public class GameTests
     }
 
     [Fact]
+    public void TheFirstWordAtNinetyFiveFeetShowsTheBigFish()
+    {
+        PlayIntro();
+        GameObject fish = GameObject.Find("Fish");
+        Type(Word());
+        Assert.Same(Program.game.fishes[9], fish.GetComponent<Image>().sprite);
+        Assert.True(fish.GetComponent<Animator>().GetBool("Big"));
+        Type(Word());
+        Assert.Same(Program.game.fishes[8], fish.GetComponent<Image>().sprite);
+        Assert.False(fish.GetComponent<Animator>().GetBool("Big"));
+    }
+
+    [Fact]
     public void TheSubSinksBackToNinetyFiveAndTheSeaFloorShowsBelowNinetyFour()
     {
         PlayIntro();
