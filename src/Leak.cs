@@ -135,8 +135,8 @@ public class Leak : MonoBehaviour
     void CheckForLeaks()
     {
 
-        // The loop stops rescheduling once the object is inactive; Start on a later activation
-        // does not restart it.
+        // Reschedules every second for the life of this object, as Start begins it only once, and
+        // floods or drains only while the object is active.
         if (this.gameObject.activeInHierarchy)
         {
             if (this.Leaking)
@@ -147,7 +147,7 @@ public class Leak : MonoBehaviour
             {
                 leakHandler.DrainWater();
             }
-            Invoke("CheckForLeaks", 1);
         }
+        Invoke("CheckForLeaks", 1);
     }
 }

@@ -142,6 +142,24 @@ public class GameTests
     }
 
     [Fact]
+    public void ALeakOpenedAgainAfterSealingFloods()
+    {
+        PlayIntro();
+        var opened = new HashSet<Leak>();
+        var sealedLeaks = new HashSet<Leak>();
+        for (int i = 0; i < 3000 && sealedLeaks.Count < Program.leaks.Length; i++)
+        {
+            Wait(0.1f, true);
+            opened.UnionWith(OpenLeaks());
+            sealedLeaks.UnionWith(opened.Where(leak => !leak.gameObject.activeSelf));
+        }
+        Assert.Equal(Program.leaks.Length, sealedLeaks.Count);
+        float water = Water();
+        Wait(5);
+        Assert.True(Water() > water);
+    }
+
+    [Fact]
     public void AFloodedCabinLosesAndRestartBringsBackTheStartScreen()
     {
         PlayIntro();
