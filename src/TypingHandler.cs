@@ -125,8 +125,8 @@ public class TypingHandler : MonoBehaviour
         // Chosen sentences are removed so none repeats.
         int rand = UnityEngine.Random.Range(0, Sentences.Count);
         Sentence = Sentences[rand];
-        // The new sentence's missing letters are appended without clearing the old ones, so spare
-        // letters may appear in the sentence.
+        // The spare letters are cleared and refilled with the new sentence's missing letters.
+        spareLetters.Clear();
         char[] chars = alphabet.ToCharArray();
         foreach (char c in chars)
         {

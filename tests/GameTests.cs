@@ -68,6 +68,13 @@ public class GameTests
     }
 
     [Fact]
+    public void SpareLettersAreAllAbsentFromTheNewSentence()
+    {
+        string sentence = PlayIntro();
+        Assert.DoesNotContain(Program.typing.spareLetters, letter => sentence.Contains(letter));
+    }
+
+    [Fact]
     public void TypedWordsColourTheirLettersRiseAndLeadToTheNextSentence()
     {
         string sentence = PlayIntro();
