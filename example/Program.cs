@@ -106,7 +106,8 @@ public static class Program
         while ((line = System.Console.ReadLine()) != null)
         {
             Engine.Frame(line);
-            if (Screen() != shown) System.Console.WriteLine((Engine.frame / 10f).ToString("0.0") + "s " + (shown = Screen()));
+            string screen = Screen();
+            if (screen != shown) System.Console.WriteLine((Engine.frame / 10f).ToString("0.0") + "s " + (shown = screen));
         }
     }
 }
