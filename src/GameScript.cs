@@ -53,11 +53,11 @@ public class GameScript : MonoBehaviour
         // Fish index is depth/10 rounded, minus one, so depth 95 picks index 9 and depth 50 picks
         // 4; fishes and fishSounds need at least ten entries, and depth under 5 gives a negative
         // index.
-        GameObject.Find("Fish").GetComponent<Image>().sprite = fishes[(int)System.Math.Round(this.depth / 10) - 1];
-        GameObject.Find("Fish").GetComponent<AudioSource>().clip = fishSounds[(int)System.Math.Round(this.depth / 10) - 1];
+        GameObject.Find("Fish").GetComponent<Image>().sprite = fishes[(int)System.Math.Round(this.depth / 10, System.MidpointRounding.AwayFromZero) - 1];
+        GameObject.Find("Fish").GetComponent<AudioSource>().clip = fishSounds[(int)System.Math.Round(this.depth / 10, System.MidpointRounding.AwayFromZero) - 1];
         GameObject.Find("Fish").GetComponent<AudioSource>().Play();
         // Index 9, the deepest band, is the only one that flags the fish as big.
-        if ((int)System.Math.Round(this.depth / 10) - 1 == 9) {
+        if ((int)System.Math.Round(this.depth / 10, System.MidpointRounding.AwayFromZero) - 1 == 9) {
             GameObject.Find("Fish").GetComponent<Animator>().SetBool("Big", true);
         } else {
             GameObject.Find("Fish").GetComponent<Animator>().SetBool("Big", false);
