@@ -65,11 +65,9 @@ public class TypingHandler : MonoBehaviour
 
     public void PopulateSpareCharacters()
     {
-        char[] chars = alphabet.ToCharArray();
-        foreach (char c in chars)
+        foreach (char c in alphabet)
         {
-            int count = Regex.Matches(Sentence, c.ToString()).Count;
-            if (count == 0)
+            if (Regex.Matches(Sentence, c.ToString()).Count == 0)
             {
                 spareLetters.Add(c.ToString());
             }
@@ -127,11 +125,9 @@ public class TypingHandler : MonoBehaviour
         Sentence = Sentences[rand];
         // The spare letters are cleared and refilled with the new sentence's missing letters.
         spareLetters.Clear();
-        char[] chars = alphabet.ToCharArray();
-        foreach (char c in chars)
+        foreach (char c in alphabet)
         {
-            int count = Regex.Matches(Sentence, c.ToString()).Count;
-            if (count == 0)
+            if (Regex.Matches(Sentence, c.ToString()).Count == 0)
             {
                 spareLetters.Add(c.ToString());
             }
