@@ -121,8 +121,7 @@ public class TypingHandler : MonoBehaviour
             }
         }
         // Chosen sentences are removed so none repeats.
-        int rand = UnityEngine.Random.Range(0, Sentences.Count);
-        Sentence = Sentences[rand];
+        Sentence = Sentences[UnityEngine.Random.Range(0, Sentences.Count)];
         // The spare letters are cleared and refilled with the new sentence's missing letters.
         spareLetters.Clear();
         foreach (char c in alphabet)
